@@ -521,7 +521,7 @@ namespace SQLCosmology
 
 
 
-        [SqlFunction(Name="fCosmfDa", DataAccess=DataAccessKind.None, SystemDataAccess=SystemDataAccessKind.None, IsDeterministic=true, IsPrecise=false)]
+        [SqlFunction(Name="fCosmfDm", DataAccess=DataAccessKind.None, SystemDataAccess=SystemDataAccessKind.None, IsDeterministic=true, IsPrecise=false)]
         public static System.Data.SqlTypes.SqlDouble ComovDistTransverse(System.Data.SqlTypes.SqlDouble z)
             {
             try {
@@ -538,7 +538,7 @@ namespace SQLCosmology
                 { throw; }
             } /* end ComovDistTransverse */
 
-        [SqlFunction(Name="fCosmfDm", DataAccess=DataAccessKind.None, SystemDataAccess=SystemDataAccessKind.None, IsDeterministic=true, IsPrecise=false)]
+        [SqlFunction(Name="fCosmfDa", DataAccess=DataAccessKind.None, SystemDataAccess=SystemDataAccessKind.None, IsDeterministic=true, IsPrecise=false)]
         public static System.Data.SqlTypes.SqlDouble AngularDiameterDist(System.Data.SqlTypes.SqlDouble z)
             {
             try {

@@ -831,7 +831,7 @@ namespace SQLCosmology
 
   
  		[SqlFunction(
-		  Name="fCosmfDa",
+		  Name="fCosmoDm",
 		  DataAccess = DataAccessKind.None, 
 		  SystemDataAccess = SystemDataAccessKind.None,
 		  IsDeterministic=true, 
@@ -865,7 +865,7 @@ namespace SQLCosmology
 
   
  		[SqlFunction(
-		  Name="fCosmoDm",
+		  Name="fCosmoDa",
 		  DataAccess = DataAccessKind.None, 
 		  SystemDataAccess = SystemDataAccessKind.None,
 		  IsDeterministic=true, 
