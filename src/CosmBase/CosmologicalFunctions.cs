@@ -1,6 +1,5 @@
 using System;                        // Math, ApplicationException
 using System.Collections;            // interface IEnumerable
-using NumUtils;                      // DelegateFunction
 using NumUtils.Integration;          // Romberg
 using NumUtils.RootFinding;          // BracketingWithNelville
 
@@ -80,14 +79,6 @@ namespace Cosmology
             {
             double a = 1.0 + z;
             return Math.Sqrt(OmegaR * Math.Pow(a, 4) + OmegaM * Math.Pow(a, 3) + OmegaK * a * a + OmegaL * Math.Pow(a, 3.0 * (1.0 + w_0)));
-            }
-
-        /// <summary>
-        /// The redshift at which Function equals Value, searched from the start bracket [z0, z1] (both greater than 0).
-        /// </summary>
-        private double RedshiftAt(DelegateFunction.DoubleFun Function, double Value, double z0, double z1)
-            {
-            return RootFinder.BracketingWithNelvilleRootFinding(Function, Value, z0, z1);
             }
 
         /// <summary>
@@ -220,49 +211,49 @@ namespace Cosmology
         /// <summary>Redshift at which the Hubble time equals HubbleTIME (Gyr).</summary>
         public double RedshiftAtHubbleTime(double HubbleTIME)
             {
-            return RedshiftAt(HubbleTime, HubbleTIME, 0.1, 1.0);
+            return RootFinder.BracketingWithNelvilleRootFinding(HubbleTime, HubbleTIME, 0.1, 1.0);
             }
 
         /// <summary>Redshift at which the Hubble distance equals HubbleDISTANCE (Mpc).</summary>
         public double RedshiftAtHubbleDistance(double HubbleDISTANCE)
             {
-            return RedshiftAt(HubbleDistance, HubbleDISTANCE, 0.1, 1.0);
+            return RootFinder.BracketingWithNelvilleRootFinding(HubbleDistance, HubbleDISTANCE, 0.1, 1.0);
             }
 
         /// <summary>Redshift at luminosity distance Dl (Mpc).</summary>
         public double RedshiftAtLuminosityDistance(double LuminosityDistance)
             {
-            return RedshiftAt(this.LuminosityDistance, LuminosityDistance, 0.1, 1.0);
+            return RootFinder.BracketingWithNelvilleRootFinding(this.LuminosityDistance, LuminosityDistance, 0.1, 1.0);
             }
 
         /// <summary>Redshift at comoving volume (Mpc^3).</summary>
         public double RedshiftAtComovVolume(double ComovVolume)
             {
-            return RedshiftAt(this.ComovVolume, ComovVolume, 0.1, 1.0);
+            return RootFinder.BracketingWithNelvilleRootFinding(this.ComovVolume, ComovVolume, 0.1, 1.0);
             }
 
         /// <summary>Redshift at transverse comoving distance (Mpc).</summary>
         public double RedshiftAtComovDistTransverse(double ComovDistTransverse)
             {
-            return RedshiftAt(this.ComovDistTransverse, ComovDistTransverse, 0.1, 1.0);
+            return RootFinder.BracketingWithNelvilleRootFinding(this.ComovDistTransverse, ComovDistTransverse, 0.1, 1.0);
             }
 
         /// <summary>Redshift at line-of-sight comoving distance from z = 0 (Mpc).</summary>
         public double RedshiftAtComovDistLineOfSight(double ComovDistLineOfSight)
             {
-            return RedshiftAt(delegate(double z) { return this.ComovDistLineOfSight(0.0, z); }, ComovDistLineOfSight, 0.1, 1.0);
+            return RootFinder.BracketingWithNelvilleRootFinding(delegate(double z) { return this.ComovDistLineOfSight(0.0, z); }, ComovDistLineOfSight, 0.1, 1.0);
             }
 
         /// <summary>Redshift at which the universe had the age AgeOfUniverse (Gyr).</summary>
         public double RedshiftAtAgeOfUniverse(double AgeOfUniverse)
             {
-            return RedshiftAt(this.AgeOfUniverse, AgeOfUniverse, 0.1, 1.0);
+            return RootFinder.BracketingWithNelvilleRootFinding(this.AgeOfUniverse, AgeOfUniverse, 0.1, 1.0);
             }
 
         /// <summary>Redshift at look-back time (Gyr).</summary>
         public double RedshiftAtLookBackTime(double LookBackTime)
             {
-            return RedshiftAt(this.LookBackTime, LookBackTime, 0.1, 1.0);
+            return RootFinder.BracketingWithNelvilleRootFinding(this.LookBackTime, LookBackTime, 0.1, 1.0);
             }
 
         /// <summary>
@@ -271,13 +262,13 @@ namespace Cosmology
         /// </summary>
         public double[] RedshiftAtAngularDiamDist(double AngularDiamDist)
             {
-            double zPeak = RedshiftAt(SlopeRatioComovDistTransverse, 1.0, 0.1, 1.0);
+            double zPeak = RootFinder.BracketingWithNelvilleRootFinding(SlopeRatioComovDistTransverse, 1.0, 0.1, 1.0);
             double DaPeak = AngularDiameterDist(zPeak);
             if (AngularDiamDist > DaPeak)
                 throw new ApplicationException("The angular diameter distance " + AngularDiamDist.ToString() +
                     " Mpc exceeds its maximum in this cosmology, " + DaPeak.ToString() + " Mpc at z = " + zPeak.ToString() + ".");
-            return new double[2] { RedshiftAt(AngularDiameterDist, AngularDiamDist, zPeak / 2.0, zPeak),
-                RedshiftAt(AngularDiameterDist, AngularDiamDist, zPeak, 2.0 * zPeak) };
+            return new double[2] { RootFinder.BracketingWithNelvilleRootFinding(AngularDiameterDist, AngularDiamDist, zPeak / 2.0, zPeak),
+                RootFinder.BracketingWithNelvilleRootFinding(AngularDiameterDist, AngularDiamDist, zPeak, 2.0 * zPeak) };
             }
 
 
