@@ -330,7 +330,7 @@ namespace NumUtils.RootFinding
 									{
 										BoundingPoints[0] = auxMinus;
 										BoundingPoints[1] = NevilleResult;
-										BoundingValues[0] = valueAP;
+										BoundingValues[0] = valueAM;
 										BoundingValues[1] = valueZero;
 									}
 									else

@@ -96,13 +96,13 @@ namespace NumUtils.Integration
                         f_sum += Integrand(x_1 + (2*p - 1)*h1);
                     }
                     s1 = s1/2 + h1*f_sum;
-                    h.Add((x_2-x_1)/Math.Pow(4,j+1));
+                    h.Add((x_2-x_1)/Math.Pow(4,j));
                     S.Add(s1);
                 }
                 if (j >= N_1) 
                 {
-                    ss.Add(Interpolation.InterpolationNeville(h.GetRange(j-N_1,N_1).ToArray(),
-                        S.GetRange(j-N_1,N_1).ToArray(), 0, N_1));
+                    ss.Add(Interpolation.InterpolationNeville(h.GetRange(j-N_1+1,N_1).ToArray(),
+                        S.GetRange(j-N_1+1,N_1).ToArray(), 0, N_1));
 					if (Math.Abs(Interpolation.ErrorInterpolationNeville/(ss[j-N_1] + Tiny)) <= FracTol + Tiny)
 					{
 						Error = Interpolation.ErrorInterpolationNeville;
@@ -156,13 +156,13 @@ namespace NumUtils.Integration
                         f_sum += IntegrandInverseFunction(Integrand, x + 0.5*Aux*(5 + (p-1)*6));
                     }
                     s1 = s1/3 + Aux*f_sum;
-                    h.Add(h1/(Math.Pow(9,j+1)));
+                    h.Add(h1/(Math.Pow(9,j)));
                     S.Add(s1);
                 }
                 if (j >= N_1) 
                 {
-                    ss.Add(Interpolation.InterpolationNeville(h.GetRange(j-N_1, N_1).ToArray(), 
-                        S.GetRange(j-N_1, N_1).ToArray(), 0, N_1));
+                    ss.Add(Interpolation.InterpolationNeville(h.GetRange(j-N_1+1, N_1).ToArray(), 
+                        S.GetRange(j-N_1+1, N_1).ToArray(), 0, N_1));
 					if (Math.Abs(Interpolation.ErrorInterpolationNeville/(ss[j-N_1] + Tiny)) <= FracTol + Tiny)
 					{
 						Error = Interpolation.ErrorInterpolationNeville;

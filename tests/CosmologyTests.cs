@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Data.SqlTypes;
+using System.Globalization;
 using Xunit;
 using Fixed = SQLCosmology.SQLCosmologicalFunctionsFixedParameters;
 using Free = SQLCosmology.SQLCosmologicalFunctionsFreeParameters;
@@ -128,6 +129,10 @@ namespace SQLCosmology.Tests
                 Assert.True(row[0][1].Value > 1.6382);
                 Near(1666.218, Fixed.AngularDiameterDist(row[0][1]));
             }
+            // the second redshift lies on the falling side of Da, where the bracket must keep its lower value
+            var falling = Rows(Fixed.RedshiftAtAngularDiamDist(1600.0), FixedRedshifts);
+            Near(1600.0, Fixed.AngularDiameterDist(falling[0][1]));
+            Assert.True(falling[0][1].Value > 1.6382);
         }
 
         [Fact]
@@ -166,14 +171,23 @@ namespace SQLCosmology.Tests
         public void TableOfAllQuantities()
         {
             var expected = new[] { 1.0, 3332.437, 3332.437, 1666.218, 6664.874, 1.550152e11, 7.768442, 5.938334 };
-            foreach (var rows in new[] { Rows(Fixed.GridAllCosmoQuantitiesIEnumerable(0.0, 2.0, 2), FixedQuantities),
-                                         Rows(Free.GridAllCosmoQuantitiesIEnumerable(0.0, 2.0, 2, M, L, R, W, H), FreeQuantities) })
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");   // a server whose decimal separator is a comma
+            try
             {
-                Assert.Equal(3, rows.Count);
-                Assert.Equal(0.0, rows[0][0].Value);
-                Near(13.706776, rows[0][7]);
-                Assert.Equal(2.0, rows[2][0].Value);
-                for (int i = 0; i < 8; i++) Near(expected[i], rows[1][i]);
+                foreach (var rows in new[] { Rows(Fixed.GridAllCosmoQuantitiesIEnumerable(0.0, 2.0, 2), FixedQuantities),
+                                             Rows(Free.GridAllCosmoQuantitiesIEnumerable(0.0, 2.0, 2, M, L, R, W, H), FreeQuantities) })
+                {
+                    Assert.Equal(3, rows.Count);
+                    Assert.Equal(0.0, rows[0][0].Value);
+                    Near(13.706776, rows[0][7]);
+                    Assert.Equal(2.0, rows[2][0].Value);
+                    for (int i = 0; i < 8; i++) Near(expected[i], rows[1][i]);
+                }
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
             }
         }
 

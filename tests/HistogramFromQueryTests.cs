@@ -57,6 +57,9 @@ namespace SQLCosmology.Tests
             double[,] weighted = math.HistogramNDimFromQuery(connectionString, "SELECT x, y, w FROM points", 2, "0 0", "2 2", "2 2", true);
             Assert.Equal(new[] { 0.4, 0.2, 0.0, 0.4 }, Column(weighted, 2));
             Assert.Equal(new[] { 1.0, 1.0, 0.0, 2.0 }, Column(weighted, 3));
+
+            double[,] none = math.HistogramNDimFromQuery(connectionString, "SELECT x, y, w FROM points WHERE x > 9", 2, "0 0", "2 2", "2 2", true);
+            Assert.Equal(new[] { 0.0, 0.0, 0.0, 0.0 }, Column(none, 3));
         }
 
         [Fact]
@@ -67,6 +70,10 @@ namespace SQLCosmology.Tests
             double[,] table = math.HistogramNDim(2, connection, command, "0 0", "2 2", "2 2", false, 4);
             Assert.Equal(new[] { 0.2, 0.1, 0.0, 0.7 }, Column(table, 2));
             Assert.Equal(new[] { 1.0, 1.0, 0.0, 3.0 }, Column(table, 3));
+
+            using var empty = new SqlConnection(connectionString);
+            using var noRows = new SqlCommand("SELECT x, y FROM points WHERE x > 9", empty);
+            Assert.Equal(new[] { 0.0, 0.0, 0.0, 0.0 }, Column(math.HistogramNDim(2, empty, noRows, "0 0", "2 2", "2 2", false, 4), 3));
         }
 
         [Fact]

@@ -42,6 +42,8 @@ namespace SQLCosmology.Tests
             Assert.Equal(123.5, math.Round(123.456, 4), 12);
             Assert.Equal(0.0123, math.Round(0.0123456, 3), 12);
             Assert.Equal(0.0, math.Round(0.0, 5));
+            Assert.Equal(1.23e10, math.Round(12345678901.0, 3), 1);
+            Assert.Equal(1.0, math.Round(1.23456e-10, 3) / 1.23e-10, 12);
             Assert.Throws<Exception>(() => math.Round(1.0, 17));
         }
 

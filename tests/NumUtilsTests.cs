@@ -19,6 +19,9 @@ namespace SQLCosmology.Tests
             Assert.Equal(1.0, romberg.RombergOpenInfinity(1.0, double.MaxValue, x => 1.0 / (x * x)), 8);
             Assert.Equal(0.0, romberg.RombergClosed(2.0, 2.0, Math.Sin));
             Assert.Equal(0.0, romberg.RombergOpenInfinity(2.0, 2.0, Math.Sin));
+            // the first extrapolations, whose steps must shrink by 4 (closed) and 9 (open) from the first one on
+            Assert.InRange(new Romberg(5, 1e-6).RombergClosed(0.0, 4.0, x => 1.0 / (1.0 + x * x)) - Math.Atan(4.0), -1e-5, 1e-5);
+            Assert.InRange(new Romberg(3, 1e-3).RombergOpenInfinity(1.0, double.MaxValue, x => Math.Exp(-x)) - Math.Exp(-1.0), -1e-4, 1e-4);
         }
 
         [Fact]
@@ -37,6 +40,16 @@ namespace SQLCosmology.Tests
             Assert.Equal(2.0, finder.GetRootWithNewtonRaphsonAndNeville(x => x * x, x => 2.0 * x, 4.0, 0.5, 1.0), 8);
             Assert.Equal(4.0, finder.GetRootWithNewtonRaphsonAndNeville(x => 1.0 / x, x => -1.0 / (x * x), 0.25, 0.5, 1.0), 8);
             Assert.Equal(0.01, finder.GetRootWithNewtonRaphsonAndNeville(x => 1.0 / x, x => -1.0 / (x * x), 100.0, 0.5, 1.0), 10);
+        }
+
+        [Fact]
+        public void RootFindersOnTheFallingSideOfAPeak()
+        {
+            // x e^-x peaks at x = 1: a bracket that moves below the peak loses the root
+            Assert.Equal(2.5426413577735265, new BracketingWithNelville(10.0, 5, 1e-10, 4000)
+                .BracketingWithNelvilleRootFinding(x => x * Math.Exp(-x), 0.2, 1.0, 2.0), 8);
+            Assert.Equal(1.7813370234216277, new BracketingWithNewtonRaphson(10.0, 5, 1e-10, 4000)
+                .GetRootWithNewtonRaphsonAndNeville(x => x * Math.Exp(-x), x => (1.0 - x) * Math.Exp(-x), 0.3, 1.2, 1.8), 8);
         }
 
         [Fact]

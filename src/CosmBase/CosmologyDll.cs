@@ -634,14 +634,14 @@ namespace SQLCosmology
                 z = Dc = Dm = Da = Dl = ComVol = LookBackTime = AgeOfUniverse = System.Data.SqlTypes.SqlDouble.Null;
                 return;
                 }
-            z             = System.Data.SqlTypes.SqlDouble.Parse(SingleReturnRecord[0].ToString());
-            Dc            = System.Data.SqlTypes.SqlDouble.Parse(SingleReturnRecord[1].ToString());
-            Dm            = System.Data.SqlTypes.SqlDouble.Parse(SingleReturnRecord[2].ToString());
-            Da            = System.Data.SqlTypes.SqlDouble.Parse(SingleReturnRecord[3].ToString());
-            Dl            = System.Data.SqlTypes.SqlDouble.Parse(SingleReturnRecord[4].ToString());
-            ComVol        = System.Data.SqlTypes.SqlDouble.Parse(SingleReturnRecord[5].ToString());
-            LookBackTime  = System.Data.SqlTypes.SqlDouble.Parse(SingleReturnRecord[6].ToString());
-            AgeOfUniverse = System.Data.SqlTypes.SqlDouble.Parse(SingleReturnRecord[7].ToString());
+            z             = SingleReturnRecord[0];
+            Dc            = SingleReturnRecord[1];
+            Dm            = SingleReturnRecord[2];
+            Da            = SingleReturnRecord[3];
+            Dl            = SingleReturnRecord[4];
+            ComVol        = SingleReturnRecord[5];
+            LookBackTime  = SingleReturnRecord[6];
+            AgeOfUniverse = SingleReturnRecord[7];
             }
 
 

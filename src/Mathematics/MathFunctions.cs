@@ -159,15 +159,15 @@ namespace Mathematics
             else
             {
                 if (digits >= 17) throw new Exception("the value of 'digits' has to be smaller or equal than 16");
-                int power10 = 0;
+                double power10 = 0;
                 if (Math.Abs(x) > 1)
                 {
-                    power10 = (int)Math.Pow(10, (double)(int)Math.Log10(Math.Abs(x)));
+                    power10 = Math.Pow(10, (double)(int)Math.Log10(Math.Abs(x)));
                     return power10 * Math.Round(x / power10, digits - 1);
                 }
                 else
                 {
-                    power10 = (int)Math.Pow(10, (double)(1 - (int)Math.Log10(Math.Abs(x))));
+                    power10 = Math.Pow(10, (double)(1 - (int)Math.Log10(Math.Abs(x))));
                     return Math.Round(x * power10, digits - 1) / power10;
                 }
             }
@@ -382,14 +382,14 @@ namespace Mathematics
                         SqlDataReader readerData = command.ExecuteReader();
                         readerData.Read();
 
-                        if ((readerData.FieldCount > Dimension + 1) || readerData.FieldCount == 0) throw new Exception("Incorrect number of columns in SQLMathCLR.SQLMathFunctions.HistogramNDimFromQuery. Number of Columns returned by QueryToTable should be between 1 and (Dimesion+1).");
+                        if ((readerData.FieldCount > Dimension + 1) || readerData.FieldCount == 0 || readerData.FieldCount < Dimension) throw new Exception("Incorrect number of columns in SQLMathCLR.SQLMathFunctions.HistogramNDimFromQuery. Number of Columns returned by QueryToTable should be Dimension or (Dimesion+1).");
                         if (readerData.FieldCount == Dimension) // [real,real,...,real] case                        
                         {
-                            for (int i = 0; i < Dimension; ++i)
+                            for (int i = 0; i < Dimension && readerData.HasRows; ++i)
                             {
                                 ((ArrayList)Data[i]).Add(double.Parse(readerData[i].ToString()));
                             }
-                            Weights.Add(1.0);
+                            if (readerData.HasRows) Weights.Add(1.0);
                             while (readerData.Read())
                             {
                                 for (int i = 0; i < Dimension; ++i)
@@ -401,11 +401,11 @@ namespace Mathematics
                         }
                         else // [real,real,...,real,weight] case
                         {
-                            for (int j = 0; j < Dimension; j++)
+                            for (int j = 0; j < Dimension && readerData.HasRows; j++)
                             {
                                 ((ArrayList)Data[j]).Add(double.Parse(readerData[j].ToString()));
                             }
-                            Weights.Add(double.Parse(readerData[Dimension].ToString()));
+                            if (readerData.HasRows) Weights.Add(double.Parse(readerData[Dimension].ToString()));
                             while (readerData.Read())
                             {
                                 for (int j = 0; j < Dimension; j++)
@@ -505,7 +505,7 @@ namespace Mathematics
             int[] NumCell = new int[Dimension];
             NumCell_ArrayList.CopyTo(NumCell);
 
-            if ((X1.GetLength(0) != Dimension) || (X2.GetLength(0) != Dimension) || (NumCell.GetLength(0) != Dimension))
+            if ((X1_ArrayList.Count != Dimension) || (X2_ArrayList.Count != Dimension) || (NumCell_ArrayList.Count != Dimension))
                 throw new Exception("Invalid paramter(s) in MathFunctions.HistogramNDim. Number of elements in String_X1,String_X2 and NumCell should be equal to Dimension.");
 
             //Compute dims including NumCells and Intervals In Each Dimension:
@@ -655,7 +655,7 @@ namespace Mathematics
             connection.Open();
             SqlDataReader readerData = cmd.ExecuteReader();
             readerData.Read();
-            String Value = readerData[0].ToString();
+            String Value = readerData.HasRows ? readerData[0].ToString() : null;
             bool HasWeights;
             if ((readerData.FieldCount > Dimension + 1) || readerData.FieldCount == 0 || readerData.FieldCount < Dimension)
             {
@@ -702,7 +702,7 @@ namespace Mathematics
             int[] NumCell = new int[Dimension];
             NumCell_ArrayList.CopyTo(NumCell);
 
-            if ((X1.GetLength(0) != Dimension) || (X2.GetLength(0) != Dimension) || (NumCell.GetLength(0) != Dimension))
+            if ((X1_ArrayList.Count != Dimension) || (X2_ArrayList.Count != Dimension) || (NumCell_ArrayList.Count != Dimension))
                 throw new Exception("Invalid paramter(s) in MathFunctions.HistogramNDim. Number of elements in String_X1,String_X2 and NumCell should be equal to Dimension.");
 
             //Compute dims including NumCells and Intervals In Each Dimension:
@@ -772,7 +772,7 @@ namespace Mathematics
             //Compute probabilities and tranform weights into 
             //densities in each cell (meshing of each xyz coordinate in cubes):
             double AreaLocal = 0;
-            bool conditionRead = true;
+            bool conditionRead = readerData.HasRows;
             while (conditionRead == true)
             {
                 EdgeCell = 0;

@@ -187,7 +187,7 @@ namespace NumUtils.RootFinding
 									{
 										C[0] = A;
 										C[1] = M;
-										Fc[0] = FB;
+										Fc[0] = FA;
 										Fc[1] = FM;
 									} 
 									else 

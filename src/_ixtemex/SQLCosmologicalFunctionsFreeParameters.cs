@@ -1021,14 +1021,14 @@ namespace SQLCosmology
 			}
 			double[] data=(double[])item;
 			//Convert each element into a SqlDouble
-			z=SqlDouble.Parse(data[0].ToString());
-			Dc=SqlDouble.Parse(data[1].ToString());
-			Dm=SqlDouble.Parse(data[2].ToString());
-			Da=SqlDouble.Parse(data[3].ToString());
-			Dl=SqlDouble.Parse(data[4].ToString());
-			ComVol=SqlDouble.Parse(data[5].ToString());
-			LookBackTime=SqlDouble.Parse(data[6].ToString());
-			AgeOfUniverse=SqlDouble.Parse(data[7].ToString());
+			z=data[0];
+			Dc=data[1];
+			Dm=data[2];
+			Da=data[3];
+			Dl=data[4];
+			ComVol=data[5];
+			LookBackTime=data[6];
+			AgeOfUniverse=data[7];
 		}
 
 
