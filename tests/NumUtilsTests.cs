@@ -27,10 +27,10 @@ namespace SQLCosmology.Tests
         [Fact]
         public void BracketingWithNevilleWidensTheBracketBothWays()
         {
-            var finder = new BracketingWithNelville(10.0, 5, 1e-10, 4000);
-            Assert.Equal(2.0, finder.BracketingWithNelvilleRootFinding(x => x * x, 4.0, 0.5, 1.0), 8);
-            Assert.Equal(4.0, finder.BracketingWithNelvilleRootFinding(x => 1.0 / x, 0.25, 0.5, 1.0), 8);
-            Assert.Equal(0.01, finder.BracketingWithNelvilleRootFinding(x => 1.0 / x, 100.0, 0.5, 1.0), 10);
+            var finder = new BracketingWithNeville(10.0, 5, 1e-10, 4000);
+            Assert.Equal(2.0, finder.BracketingWithNevilleRootFinding(x => x * x, 4.0, 0.5, 1.0), 8);
+            Assert.Equal(4.0, finder.BracketingWithNevilleRootFinding(x => 1.0 / x, 0.25, 0.5, 1.0), 8);
+            Assert.Equal(0.01, finder.BracketingWithNevilleRootFinding(x => 1.0 / x, 100.0, 0.5, 1.0), 10);
         }
 
         [Fact]
@@ -46,8 +46,8 @@ namespace SQLCosmology.Tests
         public void RootFindersOnTheFallingSideOfAPeak()
         {
             // x e^-x peaks at x = 1: a bracket that moves below the peak loses the root
-            Assert.Equal(2.5426413577735265, new BracketingWithNelville(10.0, 5, 1e-10, 4000)
-                .BracketingWithNelvilleRootFinding(x => x * Math.Exp(-x), 0.2, 1.0, 2.0), 8);
+            Assert.Equal(2.5426413577735265, new BracketingWithNeville(10.0, 5, 1e-10, 4000)
+                .BracketingWithNevilleRootFinding(x => x * Math.Exp(-x), 0.2, 1.0, 2.0), 8);
             Assert.Equal(1.7813370234216277, new BracketingWithNewtonRaphson(10.0, 5, 1e-10, 4000)
                 .GetRootWithNewtonRaphsonAndNeville(x => x * Math.Exp(-x), x => (1.0 - x) * Math.Exp(-x), 0.3, 1.2, 1.8), 8);
         }
@@ -56,7 +56,7 @@ namespace SQLCosmology.Tests
         public void RootFindersThrowWhenMaxitIsReached()
         {
             Assert.Throws<ApplicationException>(() =>
-                new BracketingWithNelville(10.0, 5, 1e-10, 50).BracketingWithNelvilleRootFinding(x => x * x, -1.0, 0.5, 1.0));
+                new BracketingWithNeville(10.0, 5, 1e-10, 50).BracketingWithNevilleRootFinding(x => x * x, -1.0, 0.5, 1.0));
             Assert.Throws<ApplicationException>(() =>
                 new BracketingWithNewtonRaphson(10.0, 5, 1e-10, 50).GetRootWithNewtonRaphsonAndNeville(x => x * x, x => 2.0 * x, -1.0, 0.5, 1.0));
         }

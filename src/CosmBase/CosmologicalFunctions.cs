@@ -1,7 +1,7 @@
 using System;                        // Math, ApplicationException
 using System.Collections;            // interface IEnumerable
 using NumUtils.Integration;          // Romberg
-using NumUtils.RootFinding;          // BracketingWithNelville
+using NumUtils.RootFinding;          // BracketingWithNeville
 
 namespace Cosmology
 {
@@ -25,7 +25,7 @@ namespace Cosmology
         private double HubbleDist0;          // D_H = c/H0
         private double HubbleTime0;          // t_H = 1/H0
         private Romberg Integrator;
-        private BracketingWithNelville RootFinder;
+        private BracketingWithNeville RootFinder;
         private Mathematics.MathFunctions MyMathFunctions = new Mathematics.MathFunctions();
 
 
@@ -63,7 +63,7 @@ namespace Cosmology
             HubbleDist0 = SpeedOfLight / (100.0 * h_0);
             HubbleTime0 = HubbleTimeUnit / (100.0 * h_0);
             Integrator = new Romberg(N_1_Romberg, TOL_Romberg);
-            RootFinder = new BracketingWithNelville(ExpansionFactor_BracketingWithNeville, NumVertices_BracketingWithNeville,
+            RootFinder = new BracketingWithNeville(ExpansionFactor_BracketingWithNeville, NumVertices_BracketingWithNeville,
                 TOL_BracketingWithNeville, MAXIT_BracketingWithNeville);
             }
 
@@ -211,49 +211,49 @@ namespace Cosmology
         /// <summary>Redshift at which the Hubble time equals HubbleTIME (Gyr).</summary>
         public double RedshiftAtHubbleTime(double HubbleTIME)
             {
-            return RootFinder.BracketingWithNelvilleRootFinding(HubbleTime, HubbleTIME, 0.1, 1.0);
+            return RootFinder.BracketingWithNevilleRootFinding(HubbleTime, HubbleTIME, 0.1, 1.0);
             }
 
         /// <summary>Redshift at which the Hubble distance equals HubbleDISTANCE (Mpc).</summary>
         public double RedshiftAtHubbleDistance(double HubbleDISTANCE)
             {
-            return RootFinder.BracketingWithNelvilleRootFinding(HubbleDistance, HubbleDISTANCE, 0.1, 1.0);
+            return RootFinder.BracketingWithNevilleRootFinding(HubbleDistance, HubbleDISTANCE, 0.1, 1.0);
             }
 
         /// <summary>Redshift at luminosity distance Dl (Mpc).</summary>
         public double RedshiftAtLuminosityDistance(double LuminosityDistance)
             {
-            return RootFinder.BracketingWithNelvilleRootFinding(this.LuminosityDistance, LuminosityDistance, 0.1, 1.0);
+            return RootFinder.BracketingWithNevilleRootFinding(this.LuminosityDistance, LuminosityDistance, 0.1, 1.0);
             }
 
         /// <summary>Redshift at comoving volume (Mpc^3).</summary>
         public double RedshiftAtComovVolume(double ComovVolume)
             {
-            return RootFinder.BracketingWithNelvilleRootFinding(this.ComovVolume, ComovVolume, 0.1, 1.0);
+            return RootFinder.BracketingWithNevilleRootFinding(this.ComovVolume, ComovVolume, 0.1, 1.0);
             }
 
         /// <summary>Redshift at transverse comoving distance (Mpc).</summary>
         public double RedshiftAtComovDistTransverse(double ComovDistTransverse)
             {
-            return RootFinder.BracketingWithNelvilleRootFinding(this.ComovDistTransverse, ComovDistTransverse, 0.1, 1.0);
+            return RootFinder.BracketingWithNevilleRootFinding(this.ComovDistTransverse, ComovDistTransverse, 0.1, 1.0);
             }
 
         /// <summary>Redshift at line-of-sight comoving distance from z = 0 (Mpc).</summary>
         public double RedshiftAtComovDistLineOfSight(double ComovDistLineOfSight)
             {
-            return RootFinder.BracketingWithNelvilleRootFinding(delegate(double z) { return this.ComovDistLineOfSight(0.0, z); }, ComovDistLineOfSight, 0.1, 1.0);
+            return RootFinder.BracketingWithNevilleRootFinding(delegate(double z) { return this.ComovDistLineOfSight(0.0, z); }, ComovDistLineOfSight, 0.1, 1.0);
             }
 
         /// <summary>Redshift at which the universe had the age AgeOfUniverse (Gyr).</summary>
         public double RedshiftAtAgeOfUniverse(double AgeOfUniverse)
             {
-            return RootFinder.BracketingWithNelvilleRootFinding(this.AgeOfUniverse, AgeOfUniverse, 0.1, 1.0);
+            return RootFinder.BracketingWithNevilleRootFinding(this.AgeOfUniverse, AgeOfUniverse, 0.1, 1.0);
             }
 
         /// <summary>Redshift at look-back time (Gyr).</summary>
         public double RedshiftAtLookBackTime(double LookBackTime)
             {
-            return RootFinder.BracketingWithNelvilleRootFinding(this.LookBackTime, LookBackTime, 0.1, 1.0);
+            return RootFinder.BracketingWithNevilleRootFinding(this.LookBackTime, LookBackTime, 0.1, 1.0);
             }
 
         /// <summary>
@@ -262,13 +262,13 @@ namespace Cosmology
         /// </summary>
         public double[] RedshiftAtAngularDiamDist(double AngularDiamDist)
             {
-            double zPeak = RootFinder.BracketingWithNelvilleRootFinding(SlopeRatioComovDistTransverse, 1.0, 0.1, 1.0);
+            double zPeak = RootFinder.BracketingWithNevilleRootFinding(SlopeRatioComovDistTransverse, 1.0, 0.1, 1.0);
             double DaPeak = AngularDiameterDist(zPeak);
             if (AngularDiamDist > DaPeak)
                 throw new ApplicationException("The angular diameter distance " + AngularDiamDist.ToString() +
                     " Mpc exceeds its maximum in this cosmology, " + DaPeak.ToString() + " Mpc at z = " + zPeak.ToString() + ".");
-            return new double[2] { RootFinder.BracketingWithNelvilleRootFinding(AngularDiameterDist, AngularDiamDist, zPeak / 2.0, zPeak),
-                RootFinder.BracketingWithNelvilleRootFinding(AngularDiameterDist, AngularDiamDist, zPeak, 2.0 * zPeak) };
+            return new double[2] { RootFinder.BracketingWithNevilleRootFinding(AngularDiameterDist, AngularDiamDist, zPeak / 2.0, zPeak),
+                RootFinder.BracketingWithNevilleRootFinding(AngularDiameterDist, AngularDiamDist, zPeak, 2.0 * zPeak) };
             }
 
 

@@ -12,7 +12,7 @@ namespace NumUtils.RootFinding
 	/// William H. Press, Brian P. Flannery, Saul A. Teukolsky, 
 	/// William T. Vetterling (1988). Cambridge University Pess. ISBN 0-521-35465-X.
 	/// </remarks>
-	public class BracketingWithNelville
+	public class BracketingWithNeville
 	{
 		/// <summary> Error computed during the root finding.</summary>
 		public double Error;
@@ -32,9 +32,9 @@ namespace NumUtils.RootFinding
 		private double Tiny = 1.0E-15;
 
 		/// <summary> 
-		/// Constructor for BracketingWithNelville. 
+		/// Constructor for BracketingWithNeville. 
 		/// </summary>
-		public BracketingWithNelville() 
+		public BracketingWithNeville() 
 		{
 			ExpansionFactor = 5.0;
 			NumVertices = 5;
@@ -43,10 +43,10 @@ namespace NumUtils.RootFinding
 		}
 
 		/// <summary> 
-		/// Constructor for BracketingWithNelville.
+		/// Constructor for BracketingWithNeville.
 		/// </summary>
 		/// <param name="TOL">Tolerance to reach.</param> 
-		public BracketingWithNelville(double TOL) 
+		public BracketingWithNeville(double TOL) 
 		{
 			ExpansionFactor = 10.0;
 			NumVertices = 5;
@@ -55,13 +55,13 @@ namespace NumUtils.RootFinding
 		}
 
 		/// <summary> 
-		/// Constructor for BracketingWithNelville.
+		/// Constructor for BracketingWithNeville.
 		/// </summary>
 		/// <param name="ExpansionFactor">Expansion factor.</param>
 		/// <param name="NumVertices">Number of vertices to find new point.</param>
 		/// <param name="TOL">Tolerance to reach.</param>
 		/// <param name="MAXIT">Maximum number of iterations.</param> 
-		public BracketingWithNelville(double ExpansionFactor, int NumVertices, 
+		public BracketingWithNeville(double ExpansionFactor, int NumVertices, 
 			double TOL, int MAXIT) 
 		{
 			this.ExpansionFactor = ExpansionFactor;
@@ -81,7 +81,7 @@ namespace NumUtils.RootFinding
 		/// <param name="X0"> Initial guess (x0).</param> 
 		/// <param name="X1"> Another initial guess (x1).</param>
 		/// <returns> The solution.</returns> 
-		public double BracketingWithNelvilleRootFinding(
+		public double BracketingWithNevilleRootFinding(
 			DelegateFunction.DoubleFun FUNCTION,
 			double y, double X0, double X1) 
 		{
@@ -277,7 +277,7 @@ namespace NumUtils.RootFinding
 			}
 			
 			throw new ApplicationException(
-				"Number of iterations exceeded in BracketingWithNelvilleRootFinding.");
+				"Number of iterations exceeded in BracketingWithNevilleRootFinding.");
 		}
 
 		/// <summary>
