@@ -910,25 +910,25 @@ namespace SQLCosmology
 		{
 			//Calculates the Comoving Volume at redshift z, in a flat Universe
 			//Cosmological Constant and curvature could be zero in this argument list
-            SqlDouble outCometVolume;
+            SqlDouble outComovVolume;
 			try
 			{
 				if(z.IsNull)
-					outCometVolume= SqlDouble.Null;
+					outComovVolume= SqlDouble.Null;
 				else
 				{
 					Cosmology.CosmologicalFunctions cFree=new Cosmology.CosmologicalFunctions
 						(OmegaM,OmegaL,OmegaR,w_0,h_0,TOL_Romberg, N_1_Romberg,
 						TOL_BracketingWithNeville, ExpansionFactor_BracketingWithNeville, 
 						NumVertices_BracketingWithNeville, MAXIT_BracketingWithNeville);
-					outCometVolume=(SqlDouble)cFree.ComovVolume((double)z);
+					outComovVolume=(SqlDouble)cFree.ComovVolume((double)z);
 				}
 			}
 			catch(Exception exception)
 			{
 				throw;
 			}
-			return outCometVolume;
+			return outComovVolume;
 		}
 
     
