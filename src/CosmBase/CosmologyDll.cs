@@ -135,8 +135,8 @@ namespace SQLCosmology
                 z2 = System.Data.SqlTypes.SqlDouble.Null;
                 return;
                 }
-            z1 = (System.Data.SqlTypes.SqlDouble) DoubleVector[0];
-            z2 = (System.Data.SqlTypes.SqlDouble) DoubleVector[1];
+            z1 = DoubleVector[0];
+            z2 = DoubleVector[1];
             }
 
 

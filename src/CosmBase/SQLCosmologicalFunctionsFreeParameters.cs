@@ -41,7 +41,7 @@ namespace SQLCosmology
 						(OmegaM,OmegaL,OmegaR,w_0,h_0,TOL_Romberg, N_1_Romberg,
 						TOL_BracketingWithNeville, ExpansionFactor_BracketingWithNeville, 
 						NumVertices_BracketingWithNeville, MAXIT_BracketingWithNeville);
-					outRedshift=(SqlDouble)cFree.RedshiftAtHubbleTime((double)HubbleTIME);	
+					outRedshift=cFree.RedshiftAtHubbleTime((double)HubbleTIME);	
 				}
 			}
 			catch(Exception exception)
@@ -76,7 +76,7 @@ namespace SQLCosmology
 						(OmegaM,OmegaL,OmegaR,w_0,h_0,TOL_Romberg, N_1_Romberg,
 						TOL_BracketingWithNeville, ExpansionFactor_BracketingWithNeville, 
 						NumVertices_BracketingWithNeville, MAXIT_BracketingWithNeville);
-					outRedshift=(SqlDouble)cFree.RedshiftAtHubbleDistance((double)HubbleDISTANCE);	
+					outRedshift=cFree.RedshiftAtHubbleDistance((double)HubbleDISTANCE);	
 				}
 			}
 			catch(Exception exception)
@@ -110,7 +110,7 @@ namespace SQLCosmology
 						(OmegaM,OmegaL,OmegaR,w_0,h_0,TOL_Romberg, N_1_Romberg,
 						TOL_BracketingWithNeville, ExpansionFactor_BracketingWithNeville, 
 						NumVertices_BracketingWithNeville, MAXIT_BracketingWithNeville);
-					outRedshift=(SqlDouble)cFree.RedshiftAtLuminosityDistance((double)LuminosityDistance);	
+					outRedshift=cFree.RedshiftAtLuminosityDistance((double)LuminosityDistance);	
 				}
 			}
 			catch(Exception exception)
@@ -143,7 +143,7 @@ namespace SQLCosmology
 						(OmegaM,OmegaL,OmegaR,w_0,h_0,TOL_Romberg, N_1_Romberg,
 						TOL_BracketingWithNeville, ExpansionFactor_BracketingWithNeville, 
 						NumVertices_BracketingWithNeville, MAXIT_BracketingWithNeville);
-					outComovVolume=(SqlDouble)cFree.ComovVolumeAtLumDist((double)LuminosityDistance);	
+					outComovVolume=cFree.ComovVolumeAtLumDist((double)LuminosityDistance);	
 				}
 			}
 			catch(Exception exception)
@@ -176,7 +176,7 @@ namespace SQLCosmology
 						(OmegaM,OmegaL,OmegaR,w_0,h_0,TOL_Romberg, N_1_Romberg,
 						TOL_BracketingWithNeville, ExpansionFactor_BracketingWithNeville, 
 						NumVertices_BracketingWithNeville, MAXIT_BracketingWithNeville);
-					outRedshift=(SqlDouble)cFree.RedshiftAtComovVolume((double)ComovVolume);	
+					outRedshift=cFree.RedshiftAtComovVolume((double)ComovVolume);	
 				}
 			}
 			catch(Exception exception)
@@ -202,8 +202,8 @@ namespace SQLCosmology
 			}
 			double[] data=(double[])item;
 			//Convert each element into a SqlDouble
-			z1=(SqlDouble)data[0];
-			z2=(SqlDouble)data[1];
+			z1=data[0];
+			z2=data[1];
 		}
 
 
@@ -268,7 +268,7 @@ namespace SQLCosmology
 						(OmegaM,OmegaL,OmegaR,w_0,h_0,TOL_Romberg, N_1_Romberg,
 						TOL_BracketingWithNeville, ExpansionFactor_BracketingWithNeville, 
 						NumVertices_BracketingWithNeville, MAXIT_BracketingWithNeville);
-					outRedshift=(SqlDouble)cFree.RedshiftAtComovDistTransverse((double)ComovDistTransverse);	
+					outRedshift=cFree.RedshiftAtComovDistTransverse((double)ComovDistTransverse);	
 				}
 			}
 			catch(Exception exception)
@@ -302,7 +302,7 @@ namespace SQLCosmology
 							(OmegaM,OmegaL,OmegaR,w_0,h_0,TOL_Romberg, N_1_Romberg,
 						TOL_BracketingWithNeville, ExpansionFactor_BracketingWithNeville, 
 						NumVertices_BracketingWithNeville, MAXIT_BracketingWithNeville);
-					outRedshift=(SqlDouble)cFree.RedshiftAtComovDistLineOfSight((double)ComovDistLineOfSight);	
+					outRedshift=cFree.RedshiftAtComovDistLineOfSight((double)ComovDistLineOfSight);	
 				}
 			}
 			catch(Exception exception)
@@ -336,7 +336,7 @@ namespace SQLCosmology
 						(OmegaM,OmegaL,OmegaR,w_0,h_0,TOL_Romberg, N_1_Romberg,
 						TOL_BracketingWithNeville, ExpansionFactor_BracketingWithNeville, 
 						NumVertices_BracketingWithNeville, MAXIT_BracketingWithNeville);
-					outRedshift=(SqlDouble)cFree.RedshiftAtAgeOfUniverse((double)AgeOfUniverse);	
+					outRedshift=cFree.RedshiftAtAgeOfUniverse((double)AgeOfUniverse);	
 				}
 			}
 			catch(Exception exception)
@@ -370,7 +370,7 @@ namespace SQLCosmology
 						(OmegaM,OmegaL,OmegaR,w_0,h_0,TOL_Romberg, N_1_Romberg,
 						TOL_BracketingWithNeville, ExpansionFactor_BracketingWithNeville, 
 						NumVertices_BracketingWithNeville, MAXIT_BracketingWithNeville);
-					outRedshift=(SqlDouble)cFree.RedshiftAtLookBackTime((double)LookBackTime);	
+					outRedshift=cFree.RedshiftAtLookBackTime((double)LookBackTime);	
 				}
 			}
 			catch(Exception exception)
@@ -404,7 +404,7 @@ namespace SQLCosmology
 						(OmegaM,OmegaL,OmegaR,w_0,h_0,TOL_Romberg, N_1_Romberg,
 						TOL_BracketingWithNeville, ExpansionFactor_BracketingWithNeville, 
 						NumVertices_BracketingWithNeville, MAXIT_BracketingWithNeville);
-					outLookBackTime=(SqlDouble)cFree.LookBackTime((double)z);
+					outLookBackTime=cFree.LookBackTime((double)z);
 				}
 			}
 			catch(Exception exception)
@@ -438,7 +438,7 @@ namespace SQLCosmology
 						(OmegaM,OmegaL,OmegaR,w_0,h_0,TOL_Romberg, N_1_Romberg,
 						TOL_BracketingWithNeville, ExpansionFactor_BracketingWithNeville, 
 						NumVertices_BracketingWithNeville, MAXIT_BracketingWithNeville);
-					outTimeInterval=(SqlDouble)cFree.TimeInterval((double)zMin,(double)zMax);
+					outTimeInterval=cFree.TimeInterval((double)zMin,(double)zMax);
 				}
 			}
 			catch(Exception exception)
@@ -472,7 +472,7 @@ namespace SQLCosmology
 						(OmegaM,OmegaL,OmegaR,w_0,h_0,TOL_Romberg, N_1_Romberg,
 						TOL_BracketingWithNeville, ExpansionFactor_BracketingWithNeville, 
 						NumVertices_BracketingWithNeville, MAXIT_BracketingWithNeville);
-					outAgeOfUniverse=(SqlDouble)cFree.AgeOfUniverse((double)z);
+					outAgeOfUniverse=cFree.AgeOfUniverse((double)z);
 				}
 			}
 			catch(Exception exception)
@@ -506,7 +506,7 @@ namespace SQLCosmology
 						(OmegaM,OmegaL,OmegaR,w_0,h_0,TOL_Romberg, N_1_Romberg,
 						TOL_BracketingWithNeville, ExpansionFactor_BracketingWithNeville, 
 						NumVertices_BracketingWithNeville, MAXIT_BracketingWithNeville);
-					outHubbleDist=(SqlDouble)cFree.HubbleDistance((double)z);
+					outHubbleDist=cFree.HubbleDistance((double)z);
 				}
 			}
 			catch(Exception exception)
@@ -540,7 +540,7 @@ namespace SQLCosmology
 						(OmegaM,OmegaL,OmegaR,w_0,h_0,TOL_Romberg, N_1_Romberg,
 						TOL_BracketingWithNeville, ExpansionFactor_BracketingWithNeville, 
 						NumVertices_BracketingWithNeville, MAXIT_BracketingWithNeville);
-					outHubbleTime=(SqlDouble)cFree.HubbleTime((double)z);
+					outHubbleTime=cFree.HubbleTime((double)z);
 				}
 			}
 			catch(Exception exception)
@@ -574,7 +574,7 @@ namespace SQLCosmology
 						(OmegaM,OmegaL,OmegaR,w_0,h_0,TOL_Romberg, N_1_Romberg,
 						TOL_BracketingWithNeville, ExpansionFactor_BracketingWithNeville, 
 						NumVertices_BracketingWithNeville, MAXIT_BracketingWithNeville);
-					outLuminosityDist=(SqlDouble)cFree.LuminosityDistance((double)z);
+					outLuminosityDist=cFree.LuminosityDistance((double)z);
 				}
 			}
 			catch(Exception exception)
@@ -609,7 +609,7 @@ namespace SQLCosmology
 						(OmegaM,OmegaL,OmegaR,w_0,h_0,TOL_Romberg, N_1_Romberg,
 						TOL_BracketingWithNeville, ExpansionFactor_BracketingWithNeville, 
 						NumVertices_BracketingWithNeville, MAXIT_BracketingWithNeville);
-					outComovDistLineOfSight=(SqlDouble)cFree.ComovDistLineOfSight(0.0,(double)z);
+					outComovDistLineOfSight=cFree.ComovDistLineOfSight(0.0,(double)z);
 				}
 			}
 			catch(Exception exception)
@@ -644,7 +644,7 @@ namespace SQLCosmology
 						(OmegaM,OmegaL,OmegaR,w_0,h_0,TOL_Romberg, N_1_Romberg,
 						TOL_BracketingWithNeville, ExpansionFactor_BracketingWithNeville, 
 						NumVertices_BracketingWithNeville, MAXIT_BracketingWithNeville);
-					outComovDistLineOfSightInterval=(SqlDouble)cFree.ComovDistLineOfSight((double)Zmin,(double)Zmax);
+					outComovDistLineOfSightInterval=cFree.ComovDistLineOfSight((double)Zmin,(double)Zmax);
 				}
 			}
 			catch(Exception exception)
@@ -680,7 +680,7 @@ namespace SQLCosmology
 						TOL_BracketingWithNeville, ExpansionFactor_BracketingWithNeville, 
 						NumVertices_BracketingWithNeville, MAXIT_BracketingWithNeville);
 					outComovDistBetween2objects=
-						(SqlDouble)cFree.ComovDistBetween2objectsRaDec
+						cFree.ComovDistBetween2objectsRaDec
 							((double)Redshift1,(double)RA1,(double)DEC1,
 							(double)Redshift2,(double)RA2,(double)DEC2);
 				}
@@ -718,7 +718,7 @@ namespace SQLCosmology
 						TOL_BracketingWithNeville, ExpansionFactor_BracketingWithNeville, 
 						NumVertices_BracketingWithNeville, MAXIT_BracketingWithNeville);
 					outComovDistBetween2objects=
-						(SqlDouble)cFree.ComovDistBetween2objectsXyz
+						cFree.ComovDistBetween2objectsXyz
 						((double)Redshift1,(double)x1,(double)y1,(double)z1,
 						(double)Redshift2,(double)x2,(double)y2,(double)z2);
 				}
@@ -756,7 +756,7 @@ namespace SQLCosmology
 						TOL_BracketingWithNeville, ExpansionFactor_BracketingWithNeville, 
 						NumVertices_BracketingWithNeville, MAXIT_BracketingWithNeville);
 					outComovDistBetween2objects=
-						(SqlDouble)cFree.ComovDistBetween2objects
+						cFree.ComovDistBetween2objects
 							((double)Redshift1,(double)Redshift2,(double)SeparationAngle);
 				}
 			}
@@ -787,7 +787,7 @@ namespace SQLCosmology
 				else
 				{
 					Mathematics.MathFunctions mFree=new Mathematics.MathFunctions();
-					outAngSep=(SqlDouble)mFree.AngularSeparationXyz((double)x1,(double)y1,(double)z1,
+					outAngSep=mFree.AngularSeparationXyz((double)x1,(double)y1,(double)z1,
 						(double)x2,(double)y2,(double)z2);
 				}
 			}
@@ -818,7 +818,7 @@ namespace SQLCosmology
 				else
 				{
 					Mathematics.MathFunctions mFree=new Mathematics.MathFunctions();
-					outAngSep=(SqlDouble)mFree.AngularSeparationRaDec
+					outAngSep=mFree.AngularSeparationRaDec
 						((double)RA_1,(double)DEC_1,(double)RA_2,(double)DEC_2);
 				}
 			}
@@ -853,7 +853,7 @@ namespace SQLCosmology
 							(OmegaM,OmegaL,OmegaR,w_0,h_0,TOL_Romberg, N_1_Romberg,
 						TOL_BracketingWithNeville, ExpansionFactor_BracketingWithNeville, 
 						NumVertices_BracketingWithNeville, MAXIT_BracketingWithNeville);
-					outComovDistTransverse=(SqlDouble)cFree.ComovDistTransverse((double)z);
+					outComovDistTransverse=cFree.ComovDistTransverse((double)z);
 				}
 			}
 			catch(Exception exception)
@@ -887,7 +887,7 @@ namespace SQLCosmology
 						(OmegaM,OmegaL,OmegaR,w_0,h_0,TOL_Romberg, N_1_Romberg,
 						TOL_BracketingWithNeville, ExpansionFactor_BracketingWithNeville, 
 						NumVertices_BracketingWithNeville, MAXIT_BracketingWithNeville);
-					outAngularDiameterDist=(SqlDouble)cFree.AngularDiameterDist((double)z);
+					outAngularDiameterDist=cFree.AngularDiameterDist((double)z);
 				}
 			}
 			catch(Exception exception)
@@ -921,7 +921,7 @@ namespace SQLCosmology
 						(OmegaM,OmegaL,OmegaR,w_0,h_0,TOL_Romberg, N_1_Romberg,
 						TOL_BracketingWithNeville, ExpansionFactor_BracketingWithNeville, 
 						NumVertices_BracketingWithNeville, MAXIT_BracketingWithNeville);
-					outComovVolume=(SqlDouble)cFree.ComovVolume((double)z);
+					outComovVolume=cFree.ComovVolume((double)z);
 				}
 			}
 			catch(Exception exception)
@@ -952,7 +952,7 @@ namespace SQLCosmology
 				{
 					Cosmology.CosmologicalFunctions cFree=new Cosmology.CosmologicalFunctions();
 					outAbsoluteMagnitude=
-						(SqlDouble)cFree.AbsMagFromLumDist((double)m,(double)LuminosityDistance,0.0);
+						cFree.AbsMagFromLumDist((double)m,(double)LuminosityDistance,0.0);
 				}
 			}
 			catch(Exception exception)
@@ -985,7 +985,7 @@ namespace SQLCosmology
 						(OmegaM,OmegaL,OmegaR,w_0,h_0,TOL_Romberg, N_1_Romberg,
 						TOL_BracketingWithNeville, ExpansionFactor_BracketingWithNeville, 
 						NumVertices_BracketingWithNeville, MAXIT_BracketingWithNeville);
-					outAbsoluteMagnitude=(SqlDouble)cFree.AbsMag((double)m,(double)z,0.0);
+					outAbsoluteMagnitude=cFree.AbsMag((double)m,(double)z,0.0);
 				}
 			}
 			catch(Exception exception)

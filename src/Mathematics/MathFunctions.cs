@@ -162,12 +162,12 @@ namespace Mathematics
                 double power10 = 0;
                 if (Math.Abs(x) > 1)
                 {
-                    power10 = Math.Pow(10, (double)(int)Math.Log10(Math.Abs(x)));
+                    power10 = Math.Pow(10, (int)Math.Log10(Math.Abs(x)));
                     return power10 * Math.Round(x / power10, digits - 1);
                 }
                 else
                 {
-                    power10 = Math.Pow(10, (double)(1 - (int)Math.Log10(Math.Abs(x))));
+                    power10 = Math.Pow(10, 1 - (int)Math.Log10(Math.Abs(x)));
                     return Math.Round(x * power10, digits - 1) / power10;
                 }
             }
@@ -344,7 +344,7 @@ namespace Mathematics
             }
             for (int j = 0; j < NumCell; j++)
             {
-                CellArray[j, 0] = X1 + (double)dx * ((double)j + 0.5);
+                CellArray[j, 0] = X1 + dx * (j + 0.5);
                 Density = Density + CellArray[j, 1] * dx;
             }
             for (int i = 0; i < NumCell; i++) CellArray[i, 1] = CellArray[i, 1] / Density;
@@ -479,7 +479,7 @@ namespace Mathematics
             {
                 if (Words[i] != "" && Words[i] != "," && Words[i] != " ")
                 {
-                    X1_ArrayList.Add(double.Parse(Words[i].ToString()));
+                    X1_ArrayList.Add(double.Parse(Words[i]));
                 }
             }
             Words = String_X2.Split(separatingStrings, Dimension, StringSplitOptions.RemoveEmptyEntries);
@@ -487,7 +487,7 @@ namespace Mathematics
             {
                 if (Words[i] != "" && Words[i] != "," && Words[i] != " ")
                 {
-                    X2_ArrayList.Add(double.Parse(Words[i].ToString()));
+                    X2_ArrayList.Add(double.Parse(Words[i]));
                 }
             }
             Words = String_NumCell.Split(separatingStrings, Dimension, StringSplitOptions.RemoveEmptyEntries);
@@ -495,7 +495,7 @@ namespace Mathematics
             {
                 if (Words[i] != "" && Words[i] != "," && Words[i] != " ")
                 {
-                    NumCell_ArrayList.Add(int.Parse(Words[i].ToString()));
+                    NumCell_ArrayList.Add(int.Parse(Words[i]));
                 }
             }
             double[] X1 = new double[Dimension];
@@ -527,7 +527,7 @@ namespace Mathematics
             int NumCellInAllDims = 1;
             for (int i = 0; i < Dimension; i++)
             {
-                dx_dim_i[i] = (((double)X2[i] - (double)X1[i]) / (double)NumCell[i]);
+                dx_dim_i[i] = (X2[i] - X1[i]) / NumCell[i];
                 X1_X2_Diff[i] = dx_dim_i[i] * NumCell[i];
                 NumCellInAllDims = NumCellInAllDims * NumCell[i];
             }
@@ -676,7 +676,7 @@ namespace Mathematics
             {
                 if (Words[i] != "" && Words[i] != "," && Words[i] != " ")
                 {
-                    X1_ArrayList.Add(double.Parse(Words[i].ToString()));
+                    X1_ArrayList.Add(double.Parse(Words[i]));
                 }
             }
             Words = String_X2.Split(separatingStrings, Dimension, StringSplitOptions.RemoveEmptyEntries);
@@ -684,7 +684,7 @@ namespace Mathematics
             {
                 if (Words[i] != "" && Words[i] != "," && Words[i] != " ")
                 {
-                    X2_ArrayList.Add(double.Parse(Words[i].ToString()));
+                    X2_ArrayList.Add(double.Parse(Words[i]));
                 }
             }
             Words = String_NumCell.Split(separatingStrings, Dimension, StringSplitOptions.RemoveEmptyEntries);
@@ -692,7 +692,7 @@ namespace Mathematics
             {
                 if (Words[i] != "" && Words[i] != "," && Words[i] != " ")
                 {
-                    NumCell_ArrayList.Add(int.Parse(Words[i].ToString()));
+                    NumCell_ArrayList.Add(int.Parse(Words[i]));
                 }
             }
             double[] X1 = new double[Dimension];
@@ -724,7 +724,7 @@ namespace Mathematics
             int NumCellInAllDims = 1;
             for (int i = 0; i < Dimension; i++)
             {
-                dx_dim_i[i] = (((double)X2[i] - (double)X1[i]) / (double)NumCell[i]);
+                dx_dim_i[i] = (X2[i] - X1[i]) / NumCell[i];
                 X1_X2_Diff[i] = dx_dim_i[i] * NumCell[i];
                 NumCellInAllDims = NumCellInAllDims * NumCell[i];
             }
