@@ -130,7 +130,6 @@ namespace NumUtils.RootFinding
 		{
 			ArrayList X_ascending = new ArrayList(X);
 			ArrayList X_indices_sorted = new ArrayList(X);
-			int[] BoundingIndexes = new int[2];
 			// Sorting	
 			X_ascending = X_ascending.GetRange(0,n);
 			X_indices_sorted = X_indices_sorted.GetRange(0,n);
@@ -140,16 +139,14 @@ namespace NumUtils.RootFinding
 			{
 				if (Y[X_indices_sorted.IndexOf(X_ascending[i])] <= y && y <= Y[X_indices_sorted.IndexOf(X_ascending[i+1])])
 				{	
-					int[] temp = {X_indices_sorted.IndexOf(X_ascending[i]), 
+					return new int[] {X_indices_sorted.IndexOf(X_ascending[i]), 
 									 X_indices_sorted.IndexOf(X_ascending[i+1])};
-					return temp; 
 				}
 
 				else if (Y[X_indices_sorted.IndexOf(X_ascending[i])] >= y && y >= Y[X_indices_sorted.IndexOf(X_ascending[i+1])])
 				{	
-					int[] temp = {X_indices_sorted.IndexOf(X_ascending[i]), 
+					return new int[] {X_indices_sorted.IndexOf(X_ascending[i]), 
 									 X_indices_sorted.IndexOf(X_ascending[i+1])};
-					return temp; 
 				}
 			}
 			throw new System.ApplicationException("Problem in GetBoundingIndexes.");
@@ -377,7 +374,7 @@ namespace NumUtils.RootFinding
 							BoundingValues[0] = BoundingValues[1];
 							// Evaluating FUNCTION at the new boundary
 							BoundingPoints[1] = BoundingPoints[1]*ExpansionFactor; 
-							BoundingValues[1] = BoundingValues[1] = FUNCTION(BoundingPoints[1]);
+							BoundingValues[1] = FUNCTION(BoundingPoints[1]);
 						}
 						else
 						{

@@ -44,7 +44,7 @@ namespace SQLCosmology
 					outRedshift=cFree.RedshiftAtHubbleTime((double)HubbleTIME);	
 				}
 			}
-			catch(Exception exception)
+			catch
 			{
 				throw;
 			}
@@ -79,7 +79,7 @@ namespace SQLCosmology
 					outRedshift=cFree.RedshiftAtHubbleDistance((double)HubbleDISTANCE);	
 				}
 			}
-			catch(Exception exception)
+			catch
 			{
 				throw;
 			}
@@ -113,7 +113,7 @@ namespace SQLCosmology
 					outRedshift=cFree.RedshiftAtLuminosityDistance((double)LuminosityDistance);	
 				}
 			}
-			catch(Exception exception)
+			catch
 			{
 				throw;
 			}
@@ -146,7 +146,7 @@ namespace SQLCosmology
 					outComovVolume=cFree.ComovVolumeAtLumDist((double)LuminosityDistance);	
 				}
 			}
-			catch(Exception exception)
+			catch
 			{
 				throw;
 			}
@@ -179,7 +179,7 @@ namespace SQLCosmology
 					outRedshift=cFree.RedshiftAtComovVolume((double)ComovVolume);	
 				}
 			}
-			catch(Exception exception)
+			catch
 			{
 				throw;
 			}
@@ -237,7 +237,7 @@ namespace SQLCosmology
 					listRedshiftsAtAngularDiamDist.Add(cFree.RedshiftAtAngularDiamDist((double)AngularDiamDist));	
 				}
 			}
-			catch(Exception exception)
+			catch
 			{
 				throw;
 			}
@@ -271,7 +271,7 @@ namespace SQLCosmology
 					outRedshift=cFree.RedshiftAtComovDistTransverse((double)ComovDistTransverse);	
 				}
 			}
-			catch(Exception exception)
+			catch
 			{
 				throw;
 			}
@@ -305,7 +305,7 @@ namespace SQLCosmology
 					outRedshift=cFree.RedshiftAtComovDistLineOfSight((double)ComovDistLineOfSight);	
 				}
 			}
-			catch(Exception exception)
+			catch
 			{
 				throw;
 			}
@@ -339,7 +339,7 @@ namespace SQLCosmology
 					outRedshift=cFree.RedshiftAtAgeOfUniverse((double)AgeOfUniverse);	
 				}
 			}
-			catch(Exception exception)
+			catch
 			{
 				throw;
 			}
@@ -373,7 +373,7 @@ namespace SQLCosmology
 					outRedshift=cFree.RedshiftAtLookBackTime((double)LookBackTime);	
 				}
 			}
-			catch(Exception exception)
+			catch
 			{
 				throw;
 			}
@@ -407,7 +407,7 @@ namespace SQLCosmology
 					outLookBackTime=cFree.LookBackTime((double)z);
 				}
 			}
-			catch(Exception exception)
+			catch
 			{
 				throw;
 			}
@@ -441,7 +441,7 @@ namespace SQLCosmology
 					outTimeInterval=cFree.TimeInterval((double)zMin,(double)zMax);
 				}
 			}
-			catch(Exception exception)
+			catch
 			{
 				throw;
 			}
@@ -475,7 +475,7 @@ namespace SQLCosmology
 					outAgeOfUniverse=cFree.AgeOfUniverse((double)z);
 				}
 			}
-			catch(Exception exception)
+			catch
 			{
 				throw;
 			}
@@ -509,7 +509,7 @@ namespace SQLCosmology
 					outHubbleDist=cFree.HubbleDistance((double)z);
 				}
 			}
-			catch(Exception exception)
+			catch
 			{
 				throw;
 			}
@@ -543,7 +543,7 @@ namespace SQLCosmology
 					outHubbleTime=cFree.HubbleTime((double)z);
 				}
 			}
-			catch(Exception exception)
+			catch
 			{
 				throw;
 			}
@@ -577,7 +577,7 @@ namespace SQLCosmology
 					outLuminosityDist=cFree.LuminosityDistance((double)z);
 				}
 			}
-			catch(Exception exception)
+			catch
 			{
 				throw;
 			}
@@ -612,7 +612,7 @@ namespace SQLCosmology
 					outComovDistLineOfSight=cFree.ComovDistLineOfSight(0.0,(double)z);
 				}
 			}
-			catch(Exception exception)
+			catch
 			{
 				throw;
 			}
@@ -647,7 +647,7 @@ namespace SQLCosmology
 					outComovDistLineOfSightInterval=cFree.ComovDistLineOfSight((double)Zmin,(double)Zmax);
 				}
 			}
-			catch(Exception exception)
+			catch
 			{
 				throw;
 			}
@@ -685,7 +685,7 @@ namespace SQLCosmology
 							(double)Redshift2,(double)RA2,(double)DEC2);
 				}
 			}
-			catch(Exception exception)
+			catch
 			{
 				throw;
 			}
@@ -723,7 +723,7 @@ namespace SQLCosmology
 						(double)Redshift2,(double)x2,(double)y2,(double)z2);
 				}
 			}
-			catch(Exception exception)
+			catch
 			{
 				throw;
 			}
@@ -760,7 +760,7 @@ namespace SQLCosmology
 							((double)Redshift1,(double)Redshift2,(double)SeparationAngle);
 				}
 			}
-			catch(Exception exception)
+			catch
 			{
 				throw;
 			}
@@ -791,7 +791,7 @@ namespace SQLCosmology
 						(double)x2,(double)y2,(double)z2);
 				}
 			}
-			catch(Exception exception)
+			catch
 			{
 				throw;
 			}
@@ -822,7 +822,7 @@ namespace SQLCosmology
 						((double)RA_1,(double)DEC_1,(double)RA_2,(double)DEC_2);
 				}
 			}
-			catch(Exception exception)
+			catch
 			{
 				throw;
 			}
@@ -856,7 +856,7 @@ namespace SQLCosmology
 					outComovDistTransverse=cFree.ComovDistTransverse((double)z);
 				}
 			}
-			catch(Exception exception)
+			catch
 			{
 				throw;
 			}
@@ -890,7 +890,7 @@ namespace SQLCosmology
 					outAngularDiameterDist=cFree.AngularDiameterDist((double)z);
 				}
 			}
-			catch(Exception exception)
+			catch
 			{
 				throw;
 			}
@@ -924,7 +924,7 @@ namespace SQLCosmology
 					outComovVolume=cFree.ComovVolume((double)z);
 				}
 			}
-			catch(Exception exception)
+			catch
 			{
 				throw;
 			}
@@ -955,7 +955,7 @@ namespace SQLCosmology
 						cFree.AbsMagFromLumDist((double)m,(double)LuminosityDistance,0.0);
 				}
 			}
-			catch(Exception exception)
+			catch
 			{
 				throw;
 			}
@@ -988,7 +988,7 @@ namespace SQLCosmology
 					outAbsoluteMagnitude=cFree.AbsMag((double)m,(double)z,0.0);
 				}
 			}
-			catch(Exception exception)
+			catch
 			{
 				throw;
 			}

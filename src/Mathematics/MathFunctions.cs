@@ -417,8 +417,7 @@ namespace Mathematics
                         }
                         readerData.Close();
 
-                        double[,] TableToReturn = HistogramNDim(Dimension, Data, Weights, String_X1, String_X2, String_NumCell, HasOpenUpperBound);
-                        return TableToReturn;
+                        return HistogramNDim(Dimension, Data, Weights, String_X1, String_X2, String_NumCell, HasOpenUpperBound);
                     }
                     catch
                     {

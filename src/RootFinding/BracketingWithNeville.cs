@@ -87,7 +87,7 @@ namespace NumUtils.RootFinding
 		{
 
 			double[] C = new double[2] { X0, X1 }, Fc = new double[2], R, X;
-			double FM, M, AC_2, BC_2, AC, BC;
+			double FM, M;
 			double Z, A, B, FA, FB;
 			Interpolation.Neville Interpol;
 			int It, j;
@@ -243,7 +243,7 @@ namespace NumUtils.RootFinding
 							C[0] = C[1];
 							Fc[0] = Fc[1];
 							C[1] = C[1] * ExpansionFactor;
-							Fc[1] = Fc[1] = FUNCTION.Invoke(C[1]);
+							Fc[1] = FUNCTION.Invoke(C[1]);
 						} 
 						else 
 						{
@@ -293,7 +293,7 @@ namespace NumUtils.RootFinding
 			// Local objects:
 			System.Collections.ArrayList Org = new System.Collections.ArrayList(X);
 			System.Collections.ArrayList D = new System.Collections.ArrayList(X);
-			int[] v = new int[2];
+			int[] v;
 
 			Org = Org.GetRange(0, n);
 			D = D.GetRange(0, n);
