@@ -176,7 +176,7 @@ namespace NumUtils.RootFinding
 			// -> Initialize stuff related to NewtonRaphsonMethod
 			double[] BoundingPoints = {X0, X1}, BoundingValues = {FUNCTION(BoundingPoints[0]), 
 											FUNCTION(BoundingPoints[1])}; 
-			double ZeroValue = 0, ZeroValuePrevious = 0, aux_1, aux_2;
+			double ZeroValue = 0, ValueAtNewtonRaphsonZero = 0, aux_1, aux_2;
 			// -> Initialize stuff related to Neville
 			
 			double[] vec_x = new double[NumVertices+3], vec_val = new double[NumVertices+3];
@@ -187,7 +187,7 @@ namespace NumUtils.RootFinding
 			// -> End of initialization
 
 			// -> Entering main loop of the algorithm
-			double factor_AuxErrorP;
+			double VertexSpacing;
 			for (int It = 0; It < MAXIT; It++)
 			{
 				if ((y >= BoundingValues[0] && y <= BoundingValues[1])
@@ -203,13 +203,13 @@ namespace NumUtils.RootFinding
 					if (control_Neville)
 					{
 						ZeroValue = (BoundingPoints[0] + BoundingPoints[1])/2;
-						ZeroValuePrevious = FUNCTION(ZeroValue);
+						ValueAtNewtonRaphsonZero = FUNCTION(ZeroValue);
 						DerivativeAtNewtonRaphsonZero = FUNCTION_DERIVATIVE(ZeroValue);
 						control_Neville = false;
 					}
 					aux_1 = ZeroValue;
-					aux_2 = ZeroValuePrevious;
-					ZeroValue = NewtonRaphson(ZeroValuePrevious, DerivativeAtNewtonRaphsonZero, ZeroValue, y);
+					aux_2 = ValueAtNewtonRaphsonZero;
+					ZeroValue = NewtonRaphson(ValueAtNewtonRaphsonZero, DerivativeAtNewtonRaphsonZero, ZeroValue, y);
 					if (ZeroValue >= BoundingPoints[0] && ZeroValue <= BoundingPoints[1])
 					{
 						if (Math.Abs(2*(aux_1 - ZeroValue)/(aux_1 + ZeroValue + Tiny)) < TOL + Tiny)
@@ -217,39 +217,39 @@ namespace NumUtils.RootFinding
 							Error = Math.Abs(ZeroValue - aux_1);
 							return ZeroValue;
 						}
-						ZeroValuePrevious = FUNCTION(ZeroValue);
+						ValueAtNewtonRaphsonZero = FUNCTION(ZeroValue);
 						DerivativeAtNewtonRaphsonZero = FUNCTION_DERIVATIVE(ZeroValue);
 						if (BoundingValues[0] < BoundingValues[1])
 						{
-							if(y >= ZeroValuePrevious)
+							if(y >= ValueAtNewtonRaphsonZero)
 							{
 								BoundingPoints[0] = ZeroValue;
-								BoundingValues[0] = ZeroValuePrevious;
+								BoundingValues[0] = ValueAtNewtonRaphsonZero;
 							}
 							else
 							{
 								BoundingPoints[1] = ZeroValue;
-								BoundingValues[1] = ZeroValuePrevious;
+								BoundingValues[1] = ValueAtNewtonRaphsonZero;
 							}
 						}
 						else
 						{
-							if(y >= ZeroValuePrevious)
+							if(y >= ValueAtNewtonRaphsonZero)
 							{
 								BoundingPoints[1] = ZeroValue;
-								BoundingValues[1] = ZeroValuePrevious;
+								BoundingValues[1] = ValueAtNewtonRaphsonZero;
 							}
 							else
 							{
 								BoundingPoints[0] = ZeroValue;
-								BoundingValues[0] = ZeroValuePrevious;
+								BoundingValues[0] = ValueAtNewtonRaphsonZero;
 							}
 						}
 					}
 					else
 					{
 						control_Neville = true;
-						factor_AuxErrorP = (BoundingPoints[1] - BoundingPoints[0])/(NumVertices-1);
+						VertexSpacing = (BoundingPoints[1] - BoundingPoints[0])/(NumVertices-1);
 						// We are rejecting the Newton-Raphson result, using interpolation
 						vec_x[0] = BoundingPoints[0]; vec_val[0] = BoundingValues[0];
 						vec_x[NumVertices-1] = BoundingPoints[1]; 
@@ -275,7 +275,7 @@ namespace NumUtils.RootFinding
 							}
 							else
 							{
-								vec_x[i] = BoundingPoints[0] + i*factor_AuxErrorP; 
+								vec_x[i] = BoundingPoints[0] + i*VertexSpacing; 
 								vec_val[i] = FUNCTION(vec_x[i]);
 							}
 							if (Math.Abs(2*(y - vec_val[i])/(y + vec_val[i] + Tiny)) < TOL + Tiny)

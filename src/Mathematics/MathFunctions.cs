@@ -279,8 +279,8 @@ namespace Mathematics
             {
                 double logX = Math.Log10(X);
                 double logX1 = Math.Log10(X1);
-                double X2Final = Math.Log10(X2);
-                double dx = (X2Final - logX1) / NumCell;
+                double logX2 = Math.Log10(X2);
+                double dx = (logX2 - logX1) / NumCell;
                 int bin = 0;
                 if (HasOpenUpperBound)
                 {
@@ -316,7 +316,7 @@ namespace Mathematics
             int cell = 0;
             double dx = (X2 - X1) / NumCell;
             dx = Round(dx, digits);
-            double Density = 0;
+            double TotalArea = 0;
             double XValue = 0;
             if (HasOpenUpperBound)
             {
@@ -345,9 +345,9 @@ namespace Mathematics
             for (int j = 0; j < NumCell; j++)
             {
                 CellArray[j, 0] = X1 + dx * (j + 0.5);
-                Density = Density + CellArray[j, 1] * dx;
+                TotalArea = TotalArea + CellArray[j, 1] * dx;
             }
-            for (int i = 0; i < NumCell; i++) CellArray[i, 1] = CellArray[i, 1] / Density;
+            for (int i = 0; i < NumCell; i++) CellArray[i, 1] = CellArray[i, 1] / TotalArea;
             return CellArray;
         }
         /// <summary>
